@@ -391,7 +391,7 @@ public class FirebaseManager : MonoBehaviour
     {
         reference = storage.RootReference.Child("/" + strDate);
 
-        string url = "file://" + Application.streamingAssetsPath + "/myblocks/" + inputNameTxt.text + ".xml";
+        string url = "file://" + Application.persistentDataPath + "/myblocks/" + inputNameTxt.text + ".xml";
 
         reference.PutFileAsync(url).ContinueWith(task =>
         {
@@ -1182,7 +1182,7 @@ public class FirebaseManager : MonoBehaviour
             foreach (DataSnapshot childSnapshot in snapshot.Children.Reverse<DataSnapshot>())
             {
                 string username = childSnapshot.Child("username").Value.ToString();
-                int pay = int.Parse(childSnapshot.Child("pay").Value.ToString());
+                int pay = int.Parse((childSnapshot.Child("pay").Value ?? 0).ToString());
                 int category = int.Parse(childSnapshot.Child("category").Value.ToString());
                 int xp = int.Parse(childSnapshot.Child("xp").Value.ToString());
 

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Grid : MonoBehaviour
+{
+    public bool isGridOn = true;
+
+    public void GridOnOff()
+    {
+        isGridOn = !isGridOn;
+    }
+}
