@@ -127,7 +127,7 @@ public class ModelImportManager : MonoBehaviour
     {
         currentModel = assetLoaderContext.RootGameObject;
         currentModel.transform.SetParent(blocks);
-        foreach (var collider in currentModel.GetComponentsInChildren<MeshCollider>())
+        foreach (var collider in currentModel.GetComponentsInChildren<MeshCollider>(true))
         {
             // A kinematic body lets each mesh collider produce trigger overlaps with the cells
             // without being moved by physics.

@@ -19,7 +19,7 @@ public class Save : MonoBehaviour
     public Text inputNameTxt;
 
     public XmlDocument xmlDoc;
-    public string folderName;
+    public string folderName = "LOCAL FOLDER";
 
     void Awake()
     {

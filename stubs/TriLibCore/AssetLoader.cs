@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 
 namespace TriLibCore
@@ -47,7 +46,7 @@ namespace TriLibCore
             AssetLoaderOptions assetLoaderOptions = null)
         {
             var context = new AssetLoaderContext { Filename = path, Options = assetLoaderOptions ?? new AssetLoaderOptions() };
-            var main = SynchronizationContext.Current ?? Engine.Context;
+            var main = Engine.Context;
             void Post(Action a) => main.Post(_ => a(), null);
             System.Threading.Tasks.Task.Run(() =>
             {

@@ -122,7 +122,7 @@ namespace UnityEngine
         {
             a %= 360;
             if (a < 0) a += 360;
-            return a >= 360 ? 0 : a;
+            return a >= 360 || a == 0 ? 0 : a;
         }
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
     }

@@ -44,12 +44,17 @@ namespace UnityEngine
         public Vector3 center = Vector3.zero;
         public Vector3 size = Vector3.one;
 
-        internal IEnumerable<Vector3> Corners()
+        public override Bounds bounds
         {
-            for (int i = 0; i < 8; i++)
-                yield return transform.TransformPoint(center + Vector3.Scale(size * 0.5f, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1)));
+            get
+            {
+                var r = transform.rotation;
+                var h = Vector3.Scale(size * 0.5f, transform.lossyScale);
+                Vector3 x = r * new Vector3(h.x, 0, 0), y = r * new Vector3(0, h.y, 0), z = r * new Vector3(0, 0, h.z);
+                var e = new Vector3(MathF.Abs(x.x) + MathF.Abs(y.x) + MathF.Abs(z.x), MathF.Abs(x.y) + MathF.Abs(y.y) + MathF.Abs(z.y), MathF.Abs(x.z) + MathF.Abs(y.z) + MathF.Abs(z.z));
+                return new Bounds(transform.TransformPoint(center), e * 2);
+            }
         }
-        public override Bounds bounds => BoundsOf(Corners());
 
         internal override bool Raycast(Ray ray, out float distance)
         {
@@ -140,7 +145,7 @@ namespace UnityEngine
         internal static List<(Collider, Collider, bool)> Step()
         {
             var all = Colliders();
-            var withBody = all.Where(c => c.attachedRigidbody != null).ToList();
+            var withBody = Object.FindObjectsOfType<Rigidbody>().SelectMany(r => r.GetComponentsInChildren<Collider>()).Where(c => c.Live).Distinct().ToList();
             var bounds = all.ToDictionary(c => c, c => c.bounds);
             var now = new HashSet<(Collider, Collider)>();
             foreach (var a in withBody)
