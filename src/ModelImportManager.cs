@@ -52,9 +52,9 @@ public class ModelImportManager : MonoBehaviour
             if (float.TryParse(value, out var scaleF))
             {
                 currentModel.transform.localScale = Vector3.one * scaleF;
-                // This is meant to be the inverse of the slider mapping, so that editing the text
-                // moves the slider. Setting the slider here calls the handler above again.
-                var realSliderValue = scaleF < 0 ? scaleF * multiplier : scaleF - 1 + multiplier;
+                // The inverse of the slider mapping, so that editing the text moves the slider to the
+                // same scale. Setting the slider here calls the handler above again.
+                var realSliderValue = modelScaleToggle.isOn ? scaleF - multiplier : (scaleF < 1 ? scaleF * multiplier - multiplier : scaleF);
                 modelScaleSlider.value = realSliderValue;
             }
         });
