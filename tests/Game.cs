@@ -61,5 +61,16 @@ public sealed class Game : IDisposable
     public static T Get<T>(string name) where T : Component => Obj(name).GetComponent<T>();
     public static T One<T>() where T : UnityEngine.Object => Resources.FindObjectsOfTypeAll<T>().First();
 
+    /// <summary>The screen point where the main camera sees a world point, as "mouse X Y".</summary>
+    public static string MouseAt(Vector3 world)
+    {
+        var cam = Camera.main.transform;
+        var p = Quaternion.Inverse(cam.rotation) * (world - cam.position);
+        float tan = MathF.Tan(30 * Mathf.Deg2Rad), x = p.x / p.z / (tan * Screen.width / Screen.height), y = p.y / p.z / tan;
+        return FormattableString.Invariant($"mouse {(x + 1) / 2 * Screen.width} {(y + 1) / 2 * Screen.height}");
+    }
+
+    public static Transform Block(int i) => GameObject.Find("Blocks").transform.GetChild(i);
+
     public void Dispose() => Console.SetOut(console);
 }

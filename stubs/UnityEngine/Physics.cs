@@ -58,11 +58,12 @@ namespace UnityEngine
 
         internal override bool Raycast(Ray ray, out float distance)
         {
-            // Slab test in the box's local space; the distance is measured back in world space.
+            // Slab test in the box's local space; a ray that starts inside the box does not hit it, as in PhysX.
             distance = 0;
             var o = transform.InverseTransformPoint(ray.origin) - center;
             var d = transform.InverseTransformPoint(ray.origin + ray.direction) - center - o;
             var h = size * 0.5f;
+            if (MathF.Abs(o.x) <= h.x && MathF.Abs(o.y) <= h.y && MathF.Abs(o.z) <= h.z) return false;
             float tMin = 0, tMax = float.MaxValue;
             for (int i = 0; i < 3; i++)
             {
