@@ -32,6 +32,8 @@ namespace SimpleFileBrowser
         static OnSuccess success;
         static OnCancel cancel;
 
+        internal static void Close() => IsOpen = false;
+
         public static void SetFilters(bool showAllFilesFilter, params Filter[] filters) => Filters = filters;
 
         public static bool ShowLoadDialog(OnSuccess onSuccess, OnCancel onCancel, PickMode pickMode = PickMode.Files, bool allowMultiSelection = false,
