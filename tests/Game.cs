@@ -24,6 +24,7 @@ public sealed class Game : IDisposable
         Console.SetOut(output);
         Scene.Build();
         Frames(2);
+        Until(() => FirebaseManager.FS.DBreference != null);
     }
 
     public static string Temp() => Directory.CreateTempSubdirectory("blocks-test").FullName;

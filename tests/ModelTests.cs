@@ -56,8 +56,7 @@ public class ModelTests
         var bad = Path.Combine(Game.Temp(), "model.fbx");
         File.WriteAllText(bad, "not a model");
         game.Run("click 3D 모델 불러오기", "file " + bad);
-        game.Until(() => !Game.Obj("modelScalePanel").activeSelf);
-        Assert.False(Game.Obj("modelLoadingPanel").activeSelf);
+        Assert.True(game.Until(() => !Game.Obj("modelScalePanel").activeSelf && !Game.Obj("modelLoadingPanel").activeSelf));
     }
 
     [Fact]
