@@ -15,8 +15,11 @@ public class FirebaseTests
         game.Run("click RegisterButton");
     }
 
-    internal static void Login(Game game, string email, string password = "secret1") =>
-        game.Run("click FirstLoginButton", "type emailLoginField " + email, "type passwordLoginField " + password, "click LoginButton", "wait 2.1");
+    internal static void Login(Game game, string email, string password = "secret1")
+    {
+        UIManager.instance.LoginScreen();
+        game.Run("type emailLoginField " + email, "type passwordLoginField " + password, "click LoginButton", "wait 2.1");
+    }
 
     static string Warning(string name) => Game.Get<TMPro.TMP_Text>(name).text;
 
@@ -119,5 +122,77 @@ public class FirebaseTests
         IOcontrol.IO.wz = 2;
         game.Run("click FindEmptyToEast");
         Assert.True(Engine.RunUntil(() => IOcontrol.IO.wx == 2, 5, true));
+    }
+}
+
+public class SaveBuildTests
+{
+    static Firebase.Database.DatabaseReference Db => Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference;
+    static readonly HttpClient http = new();
+    static string Records(int x, int z) => http.GetStringAsync($"{Game.Backend()}/getdatas.php?wx={x}&wz={z}").Result;
+
+    static void At(Game game, int x, int z)
+    {
+        (IOcontrol.IO.wx, IOcontrol.IO.wz) = (x, z);
+        game.Frames(1);
+        game.Until(() => WorldDataManager.instance.datas[1, 1].coordinate_x == x || WorldDataManager.instance.datas[1, 1].item_url == null, 2);
+    }
+
+    static void SaveOne(Game game, string popup)
+    {
+        FirebaseManager.FS.SaveOneButton(new FileManager.FileSaveData { fileName = "house", category = 1 });
+        Assert.Equal("Popup: " + popup, game.Output.Split('\n').Last(l => l.StartsWith("Popup:")).TrimEnd('\r'));
+    }
+
+    [Fact]
+    public void SaveOneRefusesEachCaseThenStoresTheBuildEverywhereAndModifyRewritesIt()
+    {
+        using var game = new Game();
+        game.Run("click Btn_FileMenu", "type inputNameTxt house", "click LOCAL FOLDER");
+        SaveOne(game, "please log in");
+        FirebaseTests.Register(game, "save@mail.example");
+        var uid = FirebaseManager.FS.User.UserId;
+        FirebaseTests.Login(game, "save@mail.example");
+        foreach (var (x, z, popup) in new[] { (0, 0, "홈화면좌표(0,0)에는 저장할 수 없습니다."), (10001, 30, "+-10000 초과하여 저장할 수 없습니다."), (30, -10001, "+-10000 초과하여 저장할 수 없습니다."), (5, 5, "+-25 이내에는 저장할 수 없습니다."), (30, 30, "오늘 저장가능 개수를 초과하였습니다.") })
+        {
+            At(game, x, z);
+            SaveOne(game, popup);
+        }
+        Db.Child("users").Child(uid).Child("pay").SetValueAsync(5);
+        FirebaseTests.Login(game, "save@mail.example");
+        SaveOne(game, "현재 위치로 데이터 베이스에 저장되었습니다");
+        var cell = Db.Child("datas").Child("30").Child("30").GetValueAsync().Result;
+        Assert.Equal("house", cell.Child("itemname").Value);
+        var url = (string)cell.Child("url").Value;
+        Assert.StartsWith("save@mail.example000000001-house.xml", url);
+        Assert.Equal(1L, Db.Child("users").Child(uid).Child("xp").GetValueAsync().Result.Value);
+        game.Until(() => File.Exists(Path.Combine(Environment.GetEnvironmentVariable("FIREBASE_STORAGE_DIR"), url)));
+        game.Until(() => WorldDataManager.instance.datas[1, 1].item_url == url);
+        Assert.Contains("\"item_category\":\"2\"", Records(30, 30));
+        Assert.False(Game.Obj("findUI").activeSelf);
+
+        SaveOne(game, "대체하시겠습니까?");
+        game.Run("click modify");
+        Assert.Contains("Popup: 현재 위치의 데이타가 수정되었습니다 ", game.Output);
+        Assert.False(Game.Obj("modify").activeSelf);
+        game.Until(() => game.Output.Contains("updated"));
+    }
+
+    [Fact]
+    public void OlderSaveButtonWritesThenUpdatesAndTheOverwriteSwitchMarksItPaid()
+    {
+        using var game = new Game();
+        game.Run("click SaveDataButton");
+        Assert.Equal("please log in", Game.Get<UnityEngine.UI.Text>("helpTXT").text);
+        game.Run("click Btn_FileMenu", "type inputNameTxt old", "click LOCAL FOLDER");
+        FirebaseTests.Register(game, "older@mail.example");
+        FirebaseTests.Login(game, "older@mail.example");
+        At(game, 70, 70);
+        game.Run("click SaveDataButton");
+        Assert.Equal("old", Db.Child("datas").Child("70").Child("70").GetValueAsync().Result.Child("itemname").Value);
+        game.Until(() => WorldDataManager.instance.datas[1, 1].item_url != null);
+        game.Run("click SetisSave");
+        game.Until(() => Records(70, 70).Contains("\"pay\":1"));
+        Assert.True(FirebaseManager.FS.isSave);
     }
 }
