@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace Firebase
 {
-    public enum DependencyStatus { Available, UnavailableDisabled, UnavailableInvalid, UnavailableMissing, UnavailablePermission, UnavailableUpdaterequired, UnavailableUpdating, UnavailableOther }
+    public enum DependencyStatus { Available, UnavailableOther }
 
     public class FirebaseException : Exception
     {
@@ -54,7 +54,6 @@ namespace Firebase.Auth
     {
         public static FirebaseAuth DefaultInstance { get; } = new();
         readonly Dictionary<string, FirebaseUser> users = new(StringComparer.OrdinalIgnoreCase);
-        public FirebaseUser CurrentUser { get; private set; }
 
         static Task<AuthResult> Fail(AuthError error, string message) => Task.FromException<AuthResult>(new FirebaseException((int)error, message));
         static bool ValidEmail(string email) => System.Text.RegularExpressions.Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
@@ -68,7 +67,6 @@ namespace Firebase.Auth
                 if (!ValidEmail(email)) return Fail(AuthError.InvalidEmail, "The email address is badly formatted.");
                 if (!users.TryGetValue(email, out var user)) return Fail(AuthError.UserNotFound, "There is no user record corresponding to this identifier.");
                 if (user.password != password) return Fail(AuthError.WrongPassword, "The password is invalid.");
-                CurrentUser = user;
                 return Task.FromResult(new AuthResult { User = user });
             }
         }
@@ -84,12 +82,11 @@ namespace Firebase.Auth
                 if (users.ContainsKey(email)) return Fail(AuthError.EmailAlreadyInUse, "The email address is already in use by another account.");
                 var user = new FirebaseUser { Email = email, password = password, UserId = Guid.NewGuid().ToString("N").Substring(0, 28) };
                 users[email] = user;
-                CurrentUser = user;
                 return Task.FromResult(new AuthResult { User = user });
             }
         }
 
-        public void SignOut() => CurrentUser = null;
+        public void SignOut() { }
     }
 }
 
@@ -159,8 +156,6 @@ namespace Firebase.Database
         internal DataSnapshot(string key, JsonNode node, string orderBy = null) { Key = key; this.node = node; this.orderBy = orderBy; }
 
         public string Key { get; }
-        public bool Exists => node != null;
-        public long ChildrenCount => (node as JsonObject)?.Count ?? 0;
 
         /// <summary>A leaf's value (long, double, bool or string), a dictionary for an object, null where nothing is stored.</summary>
         public object Value => Convert(node);

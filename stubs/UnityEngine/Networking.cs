@@ -19,7 +19,6 @@ namespace UnityEngine
         internal readonly List<(string name, string value)> fields = new();
         internal readonly List<(string name, byte[] data, string fileName, string mimeType)> files = new();
         public void AddField(string fieldName, string value) => fields.Add((fieldName, value));
-        public void AddField(string fieldName, int value) => fields.Add((fieldName, value.ToString()));
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) => files.Add((fieldName, contents, fileName, mimeType));
     }
 }
@@ -38,7 +37,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler : IDisposable
     {
         internal byte[] bytes = new byte[0];
-        public byte[] data => bytes;
         public string text => System.Text.Encoding.UTF8.GetString(bytes);
         public void Dispose() { }
     }
@@ -60,8 +58,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler;
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
-        public long responseCode { get; private set; }
-        public bool isDone { get; private set; }
         readonly Dictionary<string, string> headers = new();
         HttpContent content;
 
@@ -112,18 +108,16 @@ namespace UnityEngine.Networking
                 request.Content = content;
                 foreach (var h in headers) if (h.Key != "Content-Type") request.Headers.TryAddWithoutValidation(h.Key, h.Value);
                 using var response = await client.SendAsync(request).ConfigureAwait(false);
-                responseCode = (long)response.StatusCode;
                 var bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                 if (downloadHandler != null) downloadHandler.bytes = bytes;
                 if (response.IsSuccessStatusCode) result = Result.Success;
-                else { result = Result.ProtocolError; error = $"HTTP/1.1 {responseCode} {response.ReasonPhrase}"; }
+                else { result = Result.ProtocolError; error = $"HTTP/1.1 {(int)response.StatusCode} {response.ReasonPhrase}"; }
             }
             catch (Exception e)
             {
                 result = Result.ConnectionError;
                 error = e is TaskCanceledException ? "Request timeout" : "Cannot connect to destination host: " + e.Message;
             }
-            isDone = true;
         }
 
         public void Dispose() { }

@@ -11,10 +11,6 @@ namespace UnityEngine
         public Vector3[] vertices = new Vector3[0];
         public Vector2[] uv = new Vector2[0];
         public int[] triangles = new int[0];
-        public Vector3[] normals = new Vector3[0];
-        public Bounds bounds => vertices.Length == 0 ? default : new Bounds((vertices.Aggregate(Vector3.Min) + vertices.Aggregate(Vector3.Max)) * 0.5f, vertices.Aggregate(Vector3.Max) - vertices.Aggregate(Vector3.Min));
-        public void RecalculateNormals() => normals = vertices.Select(_ => Vector3.up).ToArray();
-        public void RecalculateBounds() { }
 
         /// <summary>Stand-in helper: a cube of the given size centred on its pivot.</summary>
         public static Mesh Cube(float size = 1)
@@ -51,7 +47,7 @@ namespace UnityEngine
         }
     }
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
+    public class SkinnedMeshRenderer : Renderer { }
 
     public sealed class Shader : Object
     {
@@ -69,14 +65,12 @@ namespace UnityEngine
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public enum RenderTextureFormat { ARGB32 = 0, ARGBHalf = 2, Default = 7 }
     public enum RenderTextureReadWrite { Default, Linear, sRGB }
-    public enum TextureWrapMode { Repeat, Clamp }
 
     public abstract class Texture : Object
     {
         internal Color[] pixels;
         public int width { get; protected set; }
         public int height { get; protected set; }
-        public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
         protected void Allocate(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
     }
 
@@ -88,8 +82,6 @@ namespace UnityEngine
         static int Wrap(int v, int n) => ((v % n) + n) % n;
         public Color GetPixel(int x, int y) => pixels[Wrap(y, height) * width + Wrap(x, width)];
         public void SetPixel(int x, int y, Color c) => pixels[Wrap(y, height) * width + Wrap(x, width)] = c;
-        public Color[] GetPixels() => (Color[])pixels.Clone();
-        public void SetPixels(Color[] colors) => pixels = (Color[])colors.Clone();
         public void Apply() { }
 
         /// <summary>Copies pixels from RenderTexture.active, the rect's lower-left corner to (destX, destY).</summary>
@@ -158,8 +150,6 @@ namespace UnityEngine
                     dest.pixels[y * dest.width + x] = source.pixels[(y * source.height / dest.height) * source.width + x * source.width / dest.width];
         }
     }
-
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 
     public class Camera : Behaviour
     {

@@ -20,9 +20,8 @@ namespace UnityEngine
         internal static void Reset() { frameCount = 0; time = 0; }
     }
 
-    public enum KeyCode { None, Escape, Space, Return, LeftControl, RightControl, LeftShift, Delete, UpArrow, DownArrow, LeftArrow, RightArrow, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch { public int fingerId; public Vector2 position; public TouchPhase phase; }
+    public enum KeyCode { None, Escape, LeftControl }
+    public struct Touch { public int fingerId; }
 
     /// <summary>Input as the Player sets it between frames; the Down and Up states last one frame.</summary>
     public static class Input
@@ -31,13 +30,10 @@ namespace UnityEngine
         static readonly bool[] mouse = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
         static float scroll;
         public static Vector3 mousePosition { get; set; }
-        public static int touchCount => 0;
-        public static Touch GetTouch(int index) => new() { fingerId = index, position = mousePosition };
+        public static Touch GetTouch(int index) => new() { fingerId = index };
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetMouseButton(int button) => mouse[button];
         public static bool GetMouseButtonDown(int button) => mouseDown[button];
         public static bool GetMouseButtonUp(int button) => mouseUp[button];
         public static float GetAxis(string axis) => axis == "Mouse ScrollWheel" ? scroll : 0;

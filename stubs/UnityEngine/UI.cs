@@ -11,8 +11,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         protected readonly List<Delegate> listeners = new();
-        public int GetListenerCount() => listeners.Count;
-        public void RemoveAllListeners() => listeners.Clear();
         protected void InvokeAll(params object[] args)
         {
             foreach (var d in listeners.ToList()) d.DynamicInvoke(args);
@@ -30,28 +28,23 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void Invoke() => InvokeAll();
     }
 
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
         public void Invoke(T0 arg0) => InvokeAll(arg0);
     }
 }
 
 namespace UnityEngine.EventSystems
 {
-    public class BaseEventData { }
-    public class PointerEventData : BaseEventData
+    public class PointerEventData
     {
-        public Vector2 position;
         public PointerEventData(EventSystem eventSystem) { }
     }
-    public interface IEventSystemHandler { }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
 
     public class EventSystem
     {
@@ -78,12 +71,7 @@ namespace UnityEngine.UI
         public virtual string text { get => value; set => this.value = value ?? ""; }
     }
 
-    public class Image : Graphic
-    {
-        public Sprite sprite;
-    }
-
-    public class Sprite : Object { }
+    public class Image : Graphic { }
 
     public class Selectable : Behaviour
     {
@@ -132,19 +120,13 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         public class SubmitEvent : UnityEvent<string> { }
-        public class OnChangeEvent : UnityEvent<string> { }
         public SubmitEvent onEndEdit = new();
-        public OnChangeEvent onValueChanged = new();
         string value = "";
-        public string text { get => value; set { value ??= ""; if (this.value == value) return; this.value = value; onValueChanged.Invoke(value); } }
+        public string text { get => value; set => this.value = value ?? ""; }
     }
 
     public class Dropdown : Selectable
     {
-        public class DropdownEvent : UnityEvent<int> { }
-        public DropdownEvent onValueChanged = new();
-        public List<string> options = new();
-        int current;
-        public int value { get => current; set { if (current == value) return; current = value; onValueChanged.Invoke(value); } }
+        public int value;
     }
 }
