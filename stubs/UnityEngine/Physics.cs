@@ -22,7 +22,6 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public bool enabled = true;
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         public abstract Bounds bounds { get; }
         public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
         internal abstract bool Raycast(Ray ray, out float distance);
@@ -146,6 +145,7 @@ namespace UnityEngine
             var all = Colliders();
             var withBody = Object.FindObjectsOfType<Rigidbody>().SelectMany(r => r.GetComponentsInChildren<Collider>()).Where(c => c.Live).Distinct().ToList();
             var bounds = all.ToDictionary(c => c, c => c.bounds);
+            var triangles = new Dictionary<MeshCollider, List<(Vector3, Vector3, Vector3)>>();
             var now = new HashSet<(Collider, Collider)>();
             foreach (var a in withBody)
             {
@@ -154,7 +154,7 @@ namespace UnityEngine
                     if (ReferenceEquals(a, b) || !(a.isTrigger || b.isTrigger)) continue;
                     var key = Key(a, b);
                     if (now.Contains(key) || !bounds[a].Intersects(bounds[b])) continue;
-                    if (Overlap(a, b)) now.Add(key);
+                    if (Overlap(a, b, triangles)) now.Add(key);
                 }
             }
             var events = new List<(Collider, Collider, bool)>();
@@ -166,11 +166,15 @@ namespace UnityEngine
 
         static (Collider, Collider) Key(Collider a, Collider b) => a.GetHashCode() < b.GetHashCode() ? (a, b) : (b, a);
 
-        static bool Overlap(Collider a, Collider b)
+        // A mesh's world triangles are computed once a step, however many boxes meet its bounds.
+        static bool Overlap(Collider a, Collider b, Dictionary<MeshCollider, List<(Vector3, Vector3, Vector3)>> triangles)
         {
             if (a is MeshCollider && b is BoxCollider) (a, b) = (b, a);
             if (a is BoxCollider box && b is MeshCollider mesh && mesh.sharedMesh != null)
-                return mesh.WorldTriangles().Any(t => TriangleMeetsBox(box, t));
+            {
+                if (!triangles.TryGetValue(mesh, out var world)) triangles[mesh] = world = mesh.WorldTriangles().ToList();
+                return world.Any(t => TriangleMeetsBox(box, t));
+            }
             return true; // boxes: their bounds already meet
         }
 

@@ -107,8 +107,8 @@ namespace UnityEngine
         public static Object Load(string path)
         {
             if (prefabs.TryGetValue(path, out var prefab)) return prefab;
-            var file = Directory.Exists(Path.GetDirectoryName(Path.Combine(folder, path)))
-                ? Directory.GetFiles(Path.GetDirectoryName(Path.Combine(folder, path))).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == Path.GetFileName(path)) : null;
+            var dir = Path.GetDirectoryName(Path.Combine(folder, path));
+            var file = Directory.Exists(dir) ? Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == Path.GetFileName(path)) : null;
             return file == null ? null : Text(file);
         }
         public static T Load<T>(string path) where T : Object => Load(path) as T;
@@ -123,7 +123,7 @@ namespace UnityEngine
         static TextAsset Text(string file) => new(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) };
     }
 
-    /// <summary>Public fields and [SerializeField] ones; nested classes when [Serializable].</summary>
+    /// <summary>Public fields and [SerializeField] ones, nested objects and arrays included.</summary>
     public static class JsonUtility
     {
         static IEnumerable<FieldInfo> Fields(Type t) => t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
