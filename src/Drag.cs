@@ -65,9 +65,15 @@ public class Drag : MonoBehaviour
     /// </summary>
     public void SetColor(Color color)
     {
-        originalMat = new Material(originalMat);
-        originalMat.name = Save.Hex(color);
-        originalMat.color = color;
+        Material material = new Material(originalMat);
+        material.name = Save.Hex(color);
+        material.color = color;
+        SetMaterial(material);
+    }
+
+    public void SetMaterial(Material material)
+    {
+        originalMat = material;
         GetComponentInChildren<Renderer>().sharedMaterial = originalMat;
     }
 }

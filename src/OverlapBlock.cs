@@ -45,8 +45,7 @@ public class OverlapBlock : MonoBehaviour
         }
         else
         {
-            drag.originalMat = NearestMaterial(shownColor);
-            drag.GetComponentInChildren<Renderer>().sharedMaterial = drag.originalMat;
+            drag.SetMaterial(NearestMaterial(shownColor));
         }
     }
 
