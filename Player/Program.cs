@@ -5,6 +5,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using SimpleFileBrowser;
@@ -29,7 +30,7 @@ public static class Program
 
         var clock = Stopwatch.StartNew();
         long frame = 0;
-        int framesLeft = 0;
+        int framesLeft = 1; // the first frame (every Awake and Start) runs before the first command
         while (true)
         {
             if (framesLeft == 0)
@@ -78,7 +79,7 @@ public static class Commands
                 case "up": Input.ReleaseMouse(0); break;
                 case "scroll": Input.Scroll(F(rest)); break;
                 case "file": AnswerFile(args); break;
-                case "cancel": FileBrowser.Cancel(); break;
+                case "cancel": ToScripts(FileBrowser.Cancel); break;
                 case "wait": return Math.Max(1, (int)(F(rest) * 60));
                 case "show": Show(Find(rest) ?? Resources.FindObjectsOfTypeAll<GameObject>().FirstOrDefault(g => g.name == rest) ?? throw new ArgumentException("no object " + rest)); break;
                 default: Console.WriteLine("unknown command: " + verb); break;
@@ -89,6 +90,13 @@ public static class Commands
             Console.WriteLine("error: " + e.Message);
         }
         return FramesAfter;
+    }
+
+    /// <summary>Hands input to the scripts as Unity's event system does: a script's exception is logged and play goes on.</summary>
+    static void ToScripts(Action call)
+    {
+        try { call(); }
+        catch (Exception e) { UnityEngine.Debug.LogException(e is TargetInvocationException { InnerException: { } inner } ? inner : e); }
     }
 
     static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
@@ -104,19 +112,19 @@ public static class Commands
         if (go == null) { GUI.Click(name); return; }
         if (go.GetComponent<Button>() is Button button)
         {
-            if (button.interactable) button.onClick.Invoke();
+            if (button.interactable) ToScripts(button.onClick.Invoke);
             else Console.WriteLine(name + " is not clickable");
         }
-        else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = !toggle.isOn;
+        else if (go.GetComponent<Toggle>() is Toggle toggle) ToScripts(() => toggle.isOn = !toggle.isOn);
         foreach (var handler in go.GetComponents<IPointerClickHandler>())
-            handler.OnPointerClick(new PointerEventData(EventSystem.current));
+            ToScripts(() => handler.OnPointerClick(new PointerEventData(EventSystem.current)));
     }
 
     static void Type(string name, string text)
     {
         var go = Find(name) ?? throw new ArgumentException("no active object " + name);
-        if (go.GetComponent<InputField>() is InputField field) { field.text = text; field.onEndEdit.Invoke(text); }
-        else if (go.GetComponent<TMP_InputField>() is TMP_InputField tmp) { tmp.text = text; tmp.onEndEdit.Invoke(text); }
+        if (go.GetComponent<InputField>() is InputField field) { field.text = text; ToScripts(() => field.onEndEdit.Invoke(text)); }
+        else if (go.GetComponent<TMP_InputField>() is TMP_InputField tmp) { tmp.text = text; ToScripts(() => tmp.onEndEdit.Invoke(text)); }
         else if (go.GetComponent<Text>() is Text label) label.text = text;
         else throw new ArgumentException(name + " takes no text");
     }
@@ -124,9 +132,9 @@ public static class Commands
     static void SetValue(string name, string value)
     {
         var go = Find(name) ?? throw new ArgumentException("no active object " + name);
-        if (go.GetComponent<Slider>() is Slider slider) slider.value = F(value);
+        if (go.GetComponent<Slider>() is Slider slider) { var v = F(value); ToScripts(() => slider.value = v); }
         else if (go.GetComponent<Dropdown>() is Dropdown dropdown) dropdown.value = int.Parse(value);
-        else if (go.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = value == "1" || value.Equals("true", StringComparison.OrdinalIgnoreCase) || value == "on";
+        else if (go.GetComponent<Toggle>() is Toggle toggle) ToScripts(() => toggle.isOn = value == "1" || value.Equals("true", StringComparison.OrdinalIgnoreCase) || value == "on");
         else throw new ArgumentException(name + " has no value");
     }
 
@@ -135,7 +143,8 @@ public static class Commands
     {
         if (!FileBrowser.IsOpen) throw new ArgumentException("no dialog is open");
         int c = Array.IndexOf(args, "category");
-        FileBrowser.Answer(args[0], args.Contains("db"), c >= 0 ? int.Parse(args[c + 1]) : 0);
+        var category = c >= 0 ? int.Parse(args[c + 1]) : 0;
+        ToScripts(() => FileBrowser.Answer(args[0], args.Contains("db"), category));
     }
 
     public static void Show(GameObject go, int depth = 0)
