@@ -27,7 +27,7 @@ public class BlockMove : MonoBehaviour
             // up.
             if (camerarotate_script.isCameraRotStateUp)
             {
-                focusBlock.transform.position -= new Vector3(0, blockSpeed, 0);
+                focusBlock.transform.parent.position -= new Vector3(0, blockSpeed, 0);
             }
             else
             {
@@ -36,16 +36,16 @@ public class BlockMove : MonoBehaviour
                 switch (camerarotate_script.cameraRotStateRL)
                 {
                     case 0:
-                        focusBlock.transform.position += new Vector3(0, 0, blockSpeed);
+                        focusBlock.transform.parent.position += new Vector3(0, 0, blockSpeed);
                         break;
                     case 1:
-                        focusBlock.transform.position -= new Vector3(blockSpeed, 0, 0);
+                        focusBlock.transform.parent.position -= new Vector3(blockSpeed, 0, 0);
                         break;
                     case 2:
-                        focusBlock.transform.position -= new Vector3(0, 0, blockSpeed);
+                        focusBlock.transform.parent.position -= new Vector3(0, 0, blockSpeed);
                         break;
                     case 3:
-                        focusBlock.transform.position += new Vector3(blockSpeed, 0, 0);
+                        focusBlock.transform.parent.position += new Vector3(blockSpeed, 0, 0);
                         break;
 
                 }
@@ -65,23 +65,23 @@ public class BlockMove : MonoBehaviour
             focusBlock = GameObject.FindWithTag("FocusBlock");
             if (camerarotate_script.isCameraRotStateUp)
             {
-                focusBlock.transform.position += new Vector3(0, blockSpeed, 0);
+                focusBlock.transform.parent.position += new Vector3(0, blockSpeed, 0);
             }
             else
             {
                 switch (camerarotate_script.cameraRotStateRL)
                 {
                     case 0:
-                        focusBlock.transform.position -= new Vector3(0, 0, blockSpeed);
+                        focusBlock.transform.parent.position -= new Vector3(0, 0, blockSpeed);
                         break;
                     case 1:
-                        focusBlock.transform.position += new Vector3(blockSpeed, 0, 0);
+                        focusBlock.transform.parent.position += new Vector3(blockSpeed, 0, 0);
                         break;
                     case 2:
-                        focusBlock.transform.position += new Vector3(0, 0, blockSpeed);
+                        focusBlock.transform.parent.position += new Vector3(0, 0, blockSpeed);
                         break;
                     case 3:
-                        focusBlock.transform.position -= new Vector3(blockSpeed, 0, 0);
+                        focusBlock.transform.parent.position -= new Vector3(blockSpeed, 0, 0);
                         break;
 
                 }

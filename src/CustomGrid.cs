@@ -8,12 +8,12 @@ public class CustomGrid : MonoBehaviour
     public bool isDontGrd;
     public float gridSize = 2;
 
+    /// <summary>
+    /// A released drag snaps the block, whatever moved it before.
+    /// </summary>
     public void DragEnd()
     {
-        if (!isDontGrd)
-        {
-            Snap();
-        }
+        WheelEnd();
     }
 
     public void WheelEnd()

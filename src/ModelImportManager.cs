@@ -52,13 +52,18 @@ public class ModelImportManager : MonoBehaviour
             if (float.TryParse(value, out var scaleF))
             {
                 currentModel.transform.localScale = Vector3.one * scaleF;
-                // The inverse of the slider mapping, so that editing the text moves the slider to the
-                // same scale. Setting the slider here calls the handler above again.
-                var realSliderValue = modelScaleToggle.isOn ? scaleF - multiplier : (scaleF < 1 ? scaleF * multiplier - multiplier : scaleF);
+                // Editing the text moves the slider to the same scale. Setting the slider here calls
+                // the handler above again.
+                var realSliderValue = SliderValue(scaleF);
                 modelScaleSlider.value = realSliderValue;
             }
         });
     }
+
+    /// <summary>
+    /// The inverse of the slider mapping: the slider value that the slider's handler reads as this scale.
+    /// </summary>
+    float SliderValue(float scale) => modelScaleToggle.isOn ? scale - multiplier : (scale < 1 ? scale * multiplier - multiplier : scale);
 
     private void Update()
     {
@@ -136,7 +141,7 @@ public class ModelImportManager : MonoBehaviour
         }
 
         modelScaleInput.text = "1";
-        modelScaleSlider.value = 50;
+        modelScaleSlider.value = SliderValue(1);
 
         currentModel.SetActive(true);
         modelLoadingPanel.SetActive(false);

@@ -58,7 +58,7 @@ public class BoardTests
         game.Run("click Btn_BlockMenu", "click GridOnOff", Game.MouseAt(new Vector3(4, 1, 4)), "press", Game.MouseAt(new Vector3(6, 1, 4)));
         Assert.False(down.GetChild(0).gameObject.activeSelf);
         game.Run("up", "click PlusClick", Game.MouseAt(new Vector3(6, 1, 6)), "press", Game.MouseAt(new Vector3(6.7f, 1, 6)), "up");
-        Assert.Equal(6.7f, block.position.x, 1);
+        Assert.Equal(new Vector3(6, 1, 6), block.position);
         game.Run("mouse 5 5", "press", "up");
         Assert.Null(GameObject.FindWithTag("FocusBlock"));
     }
@@ -67,14 +67,14 @@ public class BoardTests
     public void PlusAndMinusMoveTheFocusedBlockAlongTheViewAxis()
     {
         using var game = new Game();
-        var body = Game.Block(0).GetChild(0);
+        var block = Game.Block(0);
         game.Run(Game.MouseAt(new Vector3(0, 1, 0)), "press", "up", "click Btn_BlockMenu", "click PlusClick");
-        Assert.Equal(new Vector3(0, 1, 2), body.position);
+        Assert.Equal(new Vector3(0, 1, 2), block.position);
         game.Run("click LeftClick", "click PlusClick");
-        Assert.Equal(new Vector3(-2, 1, 2), body.position);
+        Assert.Equal(new Vector3(-2, 1, 2), block.position);
         game.Run("click UpClick", "click MinusClick");
-        Assert.Equal(new Vector3(-2, 3, 2), body.position);
-        Assert.True(body.GetComponent<CustomGrid>().isDontGrd);
+        Assert.Equal(new Vector3(-2, 3, 2), block.position);
+        Assert.Equal(Vector3.zero, block.GetChild(0).localPosition);
     }
 
     [Fact]
