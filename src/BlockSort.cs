@@ -42,6 +42,7 @@ public class BlockSort : MonoBehaviour
                     if (System.Math.Floor(tran.position.y) == tran.position.y)
                     {
                         Destroy(containBlock);
+                        children[children.IndexOf(containBlock)] = tran.gameObject;
                     }
                     else
                     {
@@ -118,8 +119,8 @@ public class BlockSort : MonoBehaviour
                 sortedBlocks.Add(centerBlock);
             }
 
-            // Stops once every child is classified or the radius reaches 400, so blocks beyond
-            // that range are never considered.
+            // Stops once every child is classified or the radius reaches 400; blocks beyond that
+            // range, or off the centre's pitch grid, join the detached ones after the walk.
             while (sizeStandard < 400 && sortedBlocks.Count + unsortedBlocks.Count < children.Count)
             {
                 foreach (Point coordinate in GenerateCoordinates(sizeStandard, size))
@@ -146,6 +147,7 @@ public class BlockSort : MonoBehaviour
                 }
                 sizeStandard += size;
             }
+            unsortedBlocks.AddRange(children.Except(sortedBlocks).Except(unsortedBlocks));
             bool isRemain = false;
             // Retries detached blocks, since one may touch a block that was sorted after it. It
             // stops when a full pass joins nothing.

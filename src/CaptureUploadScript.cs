@@ -51,15 +51,19 @@ public class CaptureUploadScript : MonoBehaviour
             string finalPath = path + FileName;
 
             // The camera is pointed at this texture and rendered so that ReadPixels copies its
-            // output while rt is the active render texture.
+            // output while rt is the active render texture; both are handed back afterwards.
             var rt = new RenderTexture(resWidth, resHeight, 24);
             _camera.targetTexture = rt;
             var screenShot = new Texture2D(resWidth, resHeight, TextureFormat.RGB24, false);
             _camera.Render();
             RenderTexture.active = rt;
             screenShot.ReadPixels(new Rect(0, 0, resWidth, resHeight), 0, 0);
+            _camera.targetTexture = null;
+            RenderTexture.active = null;
+            Destroy(rt);
             screenShot.Apply();
             byte[] bytes = screenShot.EncodeToPNG();
+            Destroy(screenShot);
 
             StartCoroutine(UploadImg(bytes, FileName, func, _data));
 

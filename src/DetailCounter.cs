@@ -24,17 +24,16 @@ public class DetailCounter : MonoBehaviour
 
         totalBlocks.text = $"Total {blocks.Count} blocks";
 
-        // The key is "name-material": any "(Clone)" style suffix is cut from the object name.
-        // Names or materials that contain '-' break the split below.
-        var groups = blocks.GroupBy(x => x.gameObject.name.Split('(')[0].Trim() + "-" + x.GetComponentInChildren<Drag>().originalMat.name).ToList();
+        // The key is the name and the material: any "(Clone)" style suffix is cut from the object name.
+        var groups = blocks.GroupBy(x => (name: x.gameObject.name.Split('(')[0].Trim(), material: x.GetComponentInChildren<Drag>().originalMat.name)).ToList();
         // Rows are 15 units high. One extra row is reserved for the header, so 3 groups give a
         // height of 60.
         content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, 15 * (groups.Count + 1));
         for (int i = 0; i < groups.Count; i++)
         {
             var group = groups[i];
-            string blockName = group.Key.Split('-')[0];
-            string colorhex = group.Key.Split('-')[1].Split('(')[0];
+            string blockName = group.Key.name;
+            string colorhex = group.Key.material.Split('(')[0];
             int count = group.Count();
             var detailCounterItem = Instantiate(detailCounterItemPrefab, content);
             // Row i is placed at -15-15*i, for example -15, -30 and -45 for i = 0, 1, 2, which

@@ -74,7 +74,7 @@ public class FirebaseManager : MonoBehaviour
     public UserTest presentData;
 
     public Transform otherblocks_parent;
-    bool isCheckRead = true;
+    bool? isCheckRead = true;   // null while CheckRead's lookup runs
 
     public string fireUrl;
 
@@ -395,9 +395,13 @@ public class FirebaseManager : MonoBehaviour
 
         reference.PutFileAsync(url).ContinueWith(task =>
         {
-            if (task.IsCompleted)
+            if (task.IsCompletedSuccessfully)
             {
                 Debug.Log("successful");
+            }
+            else
+            {
+                Debug.LogError(task.Exception);
             }
             return;
         });
@@ -431,10 +435,14 @@ public class FirebaseManager : MonoBehaviour
         var url = "file://" + Application.persistentDataPath + "/" + tranStrName;
 
         reference.GetFileAsync(url).ContinueWith(task => {
-            if (task.IsCompleted)
+            if (task.IsCompletedSuccessfully)
             {
                 Debug.Log("successfully downloaded");
                 Debug.Log("wx = " + IOcontrol.IO.wx.ToString() + "wz =" + IOcontrol.IO.wz.ToString());
+            }
+            else
+            {
+                Debug.LogError(task.Exception);
             }
             return;
         });
@@ -829,9 +837,10 @@ public class FirebaseManager : MonoBehaviour
 
         for (int z = 1; z < 10000; z++)
         {
+            isCheckRead = null;
             StartCoroutine(CheckRead(x, z));
 
-            await Task.Delay(500);
+            do await Task.Delay(500); while (isCheckRead == null);
 
             if (isCheckRead == false)
 
@@ -860,9 +869,10 @@ public class FirebaseManager : MonoBehaviour
 
         for (int x = 1; x < 10000; x++)
         {
+            isCheckRead = null;
             StartCoroutine(CheckRead(x, z));
 
-            await Task.Delay(500);
+            do await Task.Delay(500); while (isCheckRead == null);
 
             if (isCheckRead == false)
 

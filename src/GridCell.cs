@@ -10,7 +10,7 @@ public class GridCell : MonoBehaviour
 {
     GridCellScanner gridCellScanner;
 
-    public static Dictionary<string, Texture2D> textureCache = new();
+    public static Dictionary<Texture2D, Texture2D> textureCache = new();
 
     public void SetScanner(GridCellScanner scanner)
     {
@@ -84,9 +84,9 @@ public class GridCell : MonoBehaviour
 
     Texture2D DuplicateTexture(Texture2D source)
     {
-        // The cache is keyed by texture name, so two different textures with the same name share
-        // one entry.
-        if (textureCache.TryGetValue(source.name, out var result))
+        // The cache is keyed by the texture itself, so two textures with the same name keep their
+        // own entries.
+        if (textureCache.TryGetValue(source, out var result))
         {
             return result;
         }
@@ -111,7 +111,7 @@ public class GridCell : MonoBehaviour
         RenderTexture.active = previous;
         RenderTexture.ReleaseTemporary(renderTex);
 
-        textureCache.Add(source.name, readableText);
+        textureCache.Add(source, readableText);
         return readableText;
     }
 }

@@ -39,11 +39,16 @@ public class MenuManagement : MonoBehaviour
     }
 
     /// <summary>
-    /// All panels are hidden first, so at most one is open. Only the clicked panel's flag is
-    /// toggled, and the other status flags are left unchanged.
+    /// All panels are hidden first, so at most one is open. Each flag first takes whether its
+    /// panel shows, so a panel that another button hid opens again on its own button's click.
     /// </summary>
     public void ButtonAction(GameObject btn) 
     {
+        fileStatus = fileSide.activeSelf;
+        loadStatus = loadSide.activeSelf;
+        modelStatus = modelSide.activeSelf;
+        blockStatus = blockSide.activeSelf;
+        searchStatus = searchSide.activeSelf;
         AllHideMenu();
 
         // Matching uses the button's GameObject name, so renaming a button in the scene stops its

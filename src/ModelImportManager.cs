@@ -52,10 +52,10 @@ public class ModelImportManager : MonoBehaviour
             if (float.TryParse(value, out var scaleF))
             {
                 currentModel.transform.localScale = Vector3.one * scaleF;
-                // Editing the text moves the slider to the same scale. Setting the slider here calls
-                // the handler above again.
+                // Editing the text moves the slider to the same scale, without calling the handler
+                // above, which would overwrite a scale beyond the slider's range.
                 var realSliderValue = SliderValue(scaleF);
-                modelScaleSlider.value = realSliderValue;
+                modelScaleSlider.SetValueWithoutNotify(realSliderValue);
             }
         });
     }
@@ -117,6 +117,7 @@ public class ModelImportManager : MonoBehaviour
 
     void OnError(IContextualizedError contextualizedError)
     {
+        Debug.LogError(contextualizedError.GetInnerException());
         modelLoadingPanel.SetActive(false);
         modelScalePanel.SetActive(false);
         isLoading = false;

@@ -34,10 +34,11 @@ public class OpenUrl : MonoBehaviour
     }
     /// <summary>
     /// A new WebViewObject component is added on every call, so each open starts from a freshly
-    /// initialized view.
+    /// initialized view; a view still open is removed first.
     /// </summary>
     public void onUrlOpenWebView()
     {
+        if (web_view != null) Destroy(web_view);
         webViewObject.SetActive(true);
         string url = "https://web.example/wordpress/";
         web_view = webViewObject.AddComponent<WebViewObject>();

@@ -42,7 +42,8 @@ public class SaveFolderListBtn : MonoBehaviour
         {
             load_script.folderName = Application.persistentDataPath + "/myblocks";
 
-            // GetFiles throws if the myblocks directory does not exist.
+            // Before the first save there is no myblocks directory; an empty one lists no files.
+            Directory.CreateDirectory(load_script.folderName);
             string[] filePaths = Directory.GetFiles(load_script.folderName, "*.xml");
             for (int i = 0; i < filePaths.Length; i++)
             {

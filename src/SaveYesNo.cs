@@ -65,7 +65,8 @@ public class SaveYesNo : MonoBehaviour
     }
 
     /// <summary>
-    /// Skips both the save and the board clearing done in SaveYesClick.
+    /// Skips the save done in SaveYesClick. A load still replaces the board; a step-made guide
+    /// keeps the blocks to build with.
     /// </summary>
     public void SaveNoClick()
     {
@@ -84,6 +85,11 @@ public class SaveYesNo : MonoBehaviour
         }
         else
         {
+            for (int i = 0; i < blocks_parent.childCount; i++)
+            {
+                Destroy(blocks_parent.GetChild(i).gameObject);
+            }
+
             if (load_script.isStep)
             {
                 load_script.StepLoadCtrl(saveListBtn_script.saveBlocktext.text);

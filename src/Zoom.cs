@@ -6,8 +6,8 @@ public class Zoom : MonoBehaviour
     public float distance = 30;
 
     /// <summary>
-    /// Applied every frame after Update, so distance changes from any caller show here. distance
-    /// has no bounds.
+    /// Applied every frame after Update, so distance changes from any caller show here. The zoom
+    /// buttons keep distance above zero.
     /// </summary>
     private void LateUpdate()
     {
@@ -16,7 +16,7 @@ public class Zoom : MonoBehaviour
 
     public void ClickPlus()
     {
-        distance -= zoomSize;
+        if (distance > zoomSize) distance -= zoomSize;
     }
     public void ClickMinus()
     {

@@ -71,8 +71,6 @@ public class buyInfoScript : MonoBehaviour
 
         yield return www.SendWebRequest();
 
-        // On a request error the buttons keep their previous visibility while the URLs are already
-        // empty.
         if (www.error == null) //API에러 없는 경우
         {
             Debug.Log("Success" + www.downloadHandler.text);
@@ -123,6 +121,8 @@ public class buyInfoScript : MonoBehaviour
         else
         {
             Debug.Log("BuyPre API ERROR");
+            buyUrlBtn.SetActive(false);
+            preUrlBtn.SetActive(false);
         }
     }
 

@@ -14,6 +14,8 @@ public class AppTests
         Assert.True(Game.Obj("LoadSide").activeSelf);
         game.Run("click Btn_LoadMenu");
         Assert.False(Game.Obj("LoadSide").activeSelf);
+        game.Run("click Btn_FileMenu");
+        Assert.True(Game.Obj("FileSide").activeSelf);
     }
 
     [Fact]

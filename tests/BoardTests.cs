@@ -110,7 +110,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void SortOrdersFromTheCentreRaisesDetachedBlocksAndRemovesOverlaps()
+    public void SortOrdersFromTheCentreRaisesDetachedAndOffGridBlocksAndRemovesOverlaps()
     {
         using var game = new Game();
         game.Run("click Btn_BlockMenu", "click Sort");
@@ -122,12 +122,12 @@ public class BoardTests
         Assert.Equal(new Vector3(0, 1, 0), Game.Block(0).position);
         Assert.Equal("Sort", Game.Get<TMPro.TMP_Text>("sortBtnTxt").text);
 
-        Object.Instantiate(Resources.Load<GameObject>("Block/Cube"), new Vector3(10, 1, 10), Quaternion.identity, GameObject.Find("Blocks").transform);
-        Object.Instantiate(Resources.Load<GameObject>("Block/Cube"), new Vector3(2, 1.5f, 0), Quaternion.identity, GameObject.Find("Blocks").transform);
+        foreach (var at in new[] { new Vector3(11, 1.5f, 10), new Vector3(11, 1, 10), new Vector3(2, 1.5f, 0) })
+            Object.Instantiate(Resources.Load<GameObject>("Block/Cube"), at, Quaternion.identity, GameObject.Find("Blocks").transform);
         game.Run("click Sort", "click Sort");
         Assert.Contains("떨어져 있는 블럭이 있어 정렬을 진행할 수 없습니다.", game.Output);
         Assert.Equal(4, GameObject.Find("Blocks").transform.childCount);
-        Assert.Equal(new Vector3(10, 11, 10), Game.Block(0).position);
+        Assert.Equal(new Vector3(11, 11, 10), Game.Block(0).position);
     }
 
     [Fact]

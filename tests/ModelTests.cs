@@ -72,6 +72,8 @@ public class ModelTests
         game.Run("type modelScaleInput 0.25");
         Assert.Equal(0.25f, model.localScale.x);
         Assert.Equal(-37.5f, Game.Get<UnityEngine.UI.Slider>("modelScaleSlider").value);
+        game.Run("type modelScaleInput 100");
+        Assert.Equal(100, model.localScale.x);
         game.Run("click modelScaleToggle", "set modelScaleSlider -2000");
         Assert.Equal(500, model.localScale.x);
         game.Run("type modelScaleInput 1000");

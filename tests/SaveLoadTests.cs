@@ -28,6 +28,8 @@ public class SaveLoadTests
     public void LoadListShowsFolderFilesAndLoadsOnAnEmptyBoard()
     {
         using var game = new Game();
+        game.Run("click Btn_LoadMenu", "click LOCAL FOLDER", "click XClick");
+        Assert.DoesNotContain("Exception", game.Output);
         game.Run("click Btn_FileMenu", "type inputNameTxt house", "click LOCAL FOLDER", "click Btn_LoadMenu", "click LOCAL FOLDER");
         Assert.Equal("house.xml", Game.Obj("ListContent").GetComponentInChildren<UnityEngine.UI.Text>().text);
         game.Run("click XClick", "click Sample");
@@ -46,7 +48,7 @@ public class SaveLoadTests
     }
 
     [Fact]
-    public void PromptSavesAndClearsOnYesKeepsOnNoAndFreesTheList()
+    public void PromptSavesOnYesClearsOnBothAndFreesTheList()
     {
         using var game = new Game();
         game.Run("click Btn_LoadMenu", "click Sample", "click Tower");
@@ -62,7 +64,7 @@ public class SaveLoadTests
 
         Object.Instantiate(Resources.Load<GameObject>("MadeGuide"));
         game.Run("click Sample", "click Tower", "click SaveNoClick");
-        Assert.Equal(6, Blocks.childCount);
+        Assert.Equal(3, Blocks.childCount);
         Assert.Null(GameObject.FindWithTag("MadeGuide"));
         Assert.True(Game.Get<UnityEngine.UI.Button>("XClick").interactable);
     }

@@ -29,6 +29,8 @@ public class WebTests
         (IOcontrol.IO.wx, IOcontrol.IO.wz) = (100, 100);
         game.Frames(1);
         Upload(game, "up-100.xml", 100, 101);
+        Assert.Null(Object.FindObjectOfType<CaptureUploadScript>()._camera.targetTexture);
+        Assert.Null(RenderTexture.active);
         game.Until(() => WorldDataManager.instance.datas[1, 2].xml != null);
         var record = WorldDataManager.instance.datas[1, 2];
         Assert.Equal("up-100.xml", record.item_url);

@@ -115,6 +115,7 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
+        public void SetValueWithoutNotify(float input) => current = Mathf.Clamp(input, min, max);
     }
 
     public class InputField : Selectable
