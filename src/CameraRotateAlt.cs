@@ -12,9 +12,9 @@ public class CameraRotateAlt : MonoBehaviour
     public Transform target;
 
     [HideInInspector]
-    public bool isClickinig;
+    public bool isClicking;
 
-    enum DrgaState
+    enum DragState
     {
         None,
         Right,
@@ -22,7 +22,7 @@ public class CameraRotateAlt : MonoBehaviour
         Up,
         Down,
     }
-    private DrgaState drgaState;
+    private DragState dragState;
 
     private bool isLimit;
 
@@ -37,7 +37,7 @@ public class CameraRotateAlt : MonoBehaviour
             PlatformEditor(); 
         }
 
-        if (isClickinig)
+        if (isClicking)
         {
             // The larger axis of this frame's mouse delta sets the drag direction. With no
             // movement, the previous direction stays.
@@ -45,22 +45,22 @@ public class CameraRotateAlt : MonoBehaviour
             {
                 if (Input.mousePosition.x > currentMousePos.x)
                 {
-                    drgaState = DrgaState.Right;
+                    dragState = DragState.Right;
                 }
                 else if (Input.mousePosition.x < currentMousePos.x)
                 {
-                    drgaState = DrgaState.Left;
+                    dragState = DragState.Left;
                 }
             }
             else
             {
                 if (Input.mousePosition.y > currentMousePos.y)
                 {
-                    drgaState = DrgaState.Up;
+                    dragState = DragState.Up;
                 }
                 else if (Input.mousePosition.y < currentMousePos.y)
                 {
-                    drgaState = DrgaState.Down;
+                    dragState = DragState.Down;
                 }
             }
 
@@ -72,7 +72,7 @@ public class CameraRotateAlt : MonoBehaviour
 
         if (Input.GetMouseButtonUp(0))
         {
-            isClickinig = false;
+            isClicking = false;
         }
     }
 
@@ -85,7 +85,7 @@ public class CameraRotateAlt : MonoBehaviour
             {
                 isLimit = false;
                 currentMousePos = Input.mousePosition;
-                isClickinig = true;
+                isClicking = true;
             }
         }
     }
@@ -99,7 +99,7 @@ public class CameraRotateAlt : MonoBehaviour
             {
                 isLimit = false;
                 currentMousePos = Input.mousePosition;
-                isClickinig = true;
+                isClicking = true;
             }
         }
     }
@@ -118,19 +118,19 @@ public class CameraRotateAlt : MonoBehaviour
         if (transform.localEulerAngles.y >= 45 && transform.localEulerAngles.y < 180)
         {
             transform.localEulerAngles = new Vector3(transform.localEulerAngles.x, 45, 0);
-            if (drgaState == DrgaState.Right)
+            if (dragState == DragState.Right)
             {
                 isLimit = true;
             }
-            else if (drgaState == DrgaState.Left)
+            else if (dragState == DragState.Left)
             {
                 isLimit = false;
             }
-            else if (drgaState == DrgaState.Up)
+            else if (dragState == DragState.Up)
             {
                 isLimit = true;
             }
-            else if (drgaState == DrgaState.Down)
+            else if (dragState == DragState.Down)
             {
                 isLimit = true;
             }
@@ -138,19 +138,19 @@ public class CameraRotateAlt : MonoBehaviour
         else if (transform.localEulerAngles.y <= 315 && transform.localEulerAngles.y > 180)
         {
             transform.localEulerAngles = new Vector3(transform.localEulerAngles.x, 315, 0);
-            if (drgaState == DrgaState.Right)
+            if (dragState == DragState.Right)
             {
                 isLimit = false;
             }
-            else if (drgaState == DrgaState.Left)
+            else if (dragState == DragState.Left)
             {
                 isLimit = true;
             }
-            else if (drgaState == DrgaState.Up)
+            else if (dragState == DragState.Up)
             {
                 isLimit = true;
             }
-            else if (drgaState == DrgaState.Down)
+            else if (dragState == DragState.Down)
             {
                 isLimit = true;
             }
@@ -175,19 +175,19 @@ public class CameraRotateAlt : MonoBehaviour
         if (transform.GetChild(0).localEulerAngles.x >= 45 && transform.GetChild(0).localEulerAngles.x < 180)
         {
             transform.GetChild(0).localEulerAngles = new Vector3(45, transform.GetChild(0).localEulerAngles.y, 0);
-            if (drgaState == DrgaState.Right)
+            if (dragState == DragState.Right)
             {
                 isLimit = true;
             }
-            else if (drgaState == DrgaState.Left)
+            else if (dragState == DragState.Left)
             {
                 isLimit = true;
             }
-            else if (drgaState == DrgaState.Up)
+            else if (dragState == DragState.Up)
             {
                 isLimit = false;
             }
-            else if (drgaState == DrgaState.Down)
+            else if (dragState == DragState.Down)
             {
                 isLimit = true;
             }
@@ -195,19 +195,19 @@ public class CameraRotateAlt : MonoBehaviour
         else if (transform.GetChild(0).localEulerAngles.x <= 335 && transform.GetChild(0).localEulerAngles.x > 180)
         {
             transform.GetChild(0).localEulerAngles = new Vector3(335, transform.GetChild(0).localEulerAngles.y, 0);
-            if (drgaState == DrgaState.Right)
+            if (dragState == DragState.Right)
             {
                 isLimit = true;
             }
-            else if (drgaState == DrgaState.Left)
+            else if (dragState == DragState.Left)
             {
                 isLimit = true;
             }
-            else if (drgaState == DrgaState.Up)
+            else if (dragState == DragState.Up)
             {
                 isLimit = true;
             }
-            else if (drgaState == DrgaState.Down)
+            else if (dragState == DragState.Down)
             {
                 isLimit = false;
             }

@@ -8,7 +8,7 @@ public class Drag : MonoBehaviour
     public Material originalMat;
 
     [HideInInspector]
-    public bool isClickinig;
+    public bool isClicking;
 
     Vector3 offset;
 
@@ -25,7 +25,7 @@ public class Drag : MonoBehaviour
             if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, float.MaxValue) && hit.transform == transform)
             {
                 tag = "FocusBlock";
-                isClickinig = true;
+                isClicking = true;
                 offset = transform.parent.position - MousePoint();
             }
             else if (tag == "FocusBlock")
@@ -34,14 +34,14 @@ public class Drag : MonoBehaviour
             }
         }
 
-        if (isClickinig)
+        if (isClicking)
         {
             transform.parent.position = MousePoint() + offset;
         }
 
-        if (isClickinig && Input.GetMouseButtonUp(0))
+        if (isClicking && Input.GetMouseButtonUp(0))
         {
-            isClickinig = false;
+            isClicking = false;
             GetComponent<CustomGrid>().DragEnd();
         }
     }

@@ -36,7 +36,7 @@ public class FileManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows a save dialog and passes loadCallback the chosen path, the name without extension, the
+    /// Shows a save dialog and passes saveCallback the chosen path, the name without extension, the
     /// database flag and the dropdown's category index.
     /// </summary>
     public static void Save(string title, string extension, string defaultPath, bool showSaveDatabaseToggle, Action<FileSaveData> saveCallback, Action cancelCallback = null)

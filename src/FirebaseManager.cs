@@ -611,8 +611,8 @@ public class FirebaseManager : MonoBehaviour
                 StartCoroutine(UpdateUsernameAuth(usernameField.text));
                 StartCoroutine(UpdateUsernameDatabase(usernameField.text));
                 StartCoroutine(UpdateXp(xpcount));
-                StartCoroutine(UpdateKills(0));
-                StartCoroutine(UpdateDeaths(0));
+                StartCoroutine(UpdateVersion(0));
+                StartCoroutine(UpdateCategory(0));
                 uploadfile(TstrDate);
 
             userDataUI.SetActive(false);
@@ -659,8 +659,8 @@ public class FirebaseManager : MonoBehaviour
         StartCoroutine(UpdateUsernameAuth(usernameField.text));
                 StartCoroutine(UpdateUsernameDatabase(usernameField.text));
                 StartCoroutine(UpdateXp(xpcount));
-                StartCoroutine(UpdateKills(0));
-                StartCoroutine(UpdateDeaths(0));
+                StartCoroutine(UpdateVersion(0));
+                StartCoroutine(UpdateCategory(0));
                 uploadfile(TstrDate);
 
         DataBaseManager.instance.CheckDB(_tempData, false);
@@ -730,8 +730,8 @@ public class FirebaseManager : MonoBehaviour
             StartCoroutine(UpdateUsernameAuth(usernameField.text));
             StartCoroutine(UpdateUsernameDatabase(usernameField.text));
             StartCoroutine(UpdateXp(xpcount));
-            StartCoroutine(UpdateKills(int.Parse(killsField.text)));
-            StartCoroutine(UpdateDeaths(int.Parse(deathsField.text)));
+            StartCoroutine(UpdateVersion(int.Parse(killsField.text)));
+            StartCoroutine(UpdateCategory(int.Parse(deathsField.text)));
             uploadfile(TstrDate);
 
             userDataUI.SetActive(false);
@@ -1049,8 +1049,8 @@ public class FirebaseManager : MonoBehaviour
                         StartCoroutine(UpdateUsernameAuth(_username));
                         StartCoroutine(UpdateUsernameDatabase(_username));
                         StartCoroutine(UpdateXp(0));
-                        StartCoroutine(UpdateKills(2));
-                        StartCoroutine(UpdateDeaths(0));
+                        StartCoroutine(UpdateVersion(2));
+                        StartCoroutine(UpdateCategory(0));
                         UIManager.instance.LoginScreen();
                         warningRegisterText.text = "";
                         ClearRegisterFeilds();
@@ -1105,10 +1105,10 @@ public class FirebaseManager : MonoBehaviour
         }
     }
 
-    private IEnumerator UpdateKills(int _kills)
+    private IEnumerator UpdateVersion(int _version)
     {
         //Set the currently logged in user version
-        var DBTask = DBreference.Child("users").Child(User.UserId).Child("version").SetValueAsync(_kills);
+        var DBTask = DBreference.Child("users").Child(User.UserId).Child("version").SetValueAsync(_version);
 
         yield return new WaitUntil(predicate: () => DBTask.IsCompleted);
 
@@ -1118,10 +1118,10 @@ public class FirebaseManager : MonoBehaviour
         }
     }
 
-    private IEnumerator UpdateDeaths(int _deaths)
+    private IEnumerator UpdateCategory(int _category)
     {
         //Set the currently logged in user category
-        var DBTask = DBreference.Child("users").Child(User.UserId).Child("category").SetValueAsync(_deaths);
+        var DBTask = DBreference.Child("users").Child(User.UserId).Child("category").SetValueAsync(_category);
 
         yield return new WaitUntil(predicate: () => DBTask.IsCompleted);
 

@@ -103,15 +103,15 @@ public class GridCell : MonoBehaviour
         Graphics.Blit(source, renderTex);
         RenderTexture previous = RenderTexture.active;
         RenderTexture.active = renderTex;
-        Texture2D readableText = new Texture2D(source.width, source.height);
-        readableText.ReadPixels(new Rect(0, 0, renderTex.width, renderTex.height), 0, 0);
-        readableText.Apply();
+        Texture2D readableTexture = new Texture2D(source.width, source.height);
+        readableTexture.ReadPixels(new Rect(0, 0, renderTex.width, renderTex.height), 0, 0);
+        readableTexture.Apply();
         // The previously active render texture is restored so that other rendering is left
         // undisturbed.
         RenderTexture.active = previous;
         RenderTexture.ReleaseTemporary(renderTex);
 
-        textureCache.Add(source, readableText);
-        return readableText;
+        textureCache.Add(source, readableTexture);
+        return readableTexture;
     }
 }

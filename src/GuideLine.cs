@@ -52,7 +52,7 @@ public class GuideLine : MonoBehaviour
     {
         // Line and plane show only while a drag is in progress with the grid on; every other frame
         // hides both so no stale guide stays on screen.
-        if(drag_script.isClickinig && grid_script.isGridOn)
+        if(drag_script.isClicking && grid_script.isGridOn)
         {
             switch (guideState)
             {

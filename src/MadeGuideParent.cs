@@ -62,10 +62,10 @@ public class MadeGuideParent : MonoBehaviour
 
     public List<bool> isTouchs = new List<bool>();
     public List<GameObject> touchBlocks = new List<GameObject>();
-    public void TouchOn(int chileIndex, GameObject block)
+    public void TouchOn(int childIndex, GameObject block)
     {
-        isTouchs[chileIndex] = true;
-        touchBlocks[chileIndex] = block;
+        isTouchs[childIndex] = true;
+        touchBlocks[childIndex] = block;
 
         count = 0;
         for (int i = 0; i < isTouchs.Count; i++)
@@ -103,9 +103,9 @@ public class MadeGuideParent : MonoBehaviour
         }
     }
 
-    public void TouchOff(int chileIndex)
+    public void TouchOff(int childIndex)
     {
-        isTouchs[chileIndex] = false;
-        touchBlocks[chileIndex] = null;
+        isTouchs[childIndex] = false;
+        touchBlocks[childIndex] = null;
     }
 }

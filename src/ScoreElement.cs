@@ -12,11 +12,11 @@ public class ScoreElement : MonoBehaviour
     /// <summary>
     /// Fills one row. The three counts are shown as plain decimal strings.
     /// </summary>
-    public void NewScoreElement(string _username, int _kills, int _deaths, int _xp)
+    public void NewScoreElement(string _username, int _pay, int _category, int _xp)
     {
         usernameText.text = _username;
-        killsText.text = _kills.ToString();
-        deathsText.text = _deaths.ToString();
+        killsText.text = _pay.ToString();
+        deathsText.text = _category.ToString();
         xpText.text = _xp.ToString();
     }
 }

@@ -56,7 +56,7 @@ public void UploadnewXml(Action<MapData> func, MapData _data)
 	/// </summary>
 	public void GetnewXml(int i, int j, string FN)
 	{
-        bool tempo = false;
+        bool isListed = false;
         wi = i; wj = j;
         MapData indexMapData = new MapData();
         indexMapData = WorldDataManager.instance.datas[i, j]; // 해당 인덱스 지점의 맵데이터를 가져옴
@@ -69,11 +69,11 @@ public void UploadnewXml(Action<MapData> func, MapData _data)
         {
             if (indexMapData.item_url == myfiles[k].item_url)
             {
-                tempo = true; // 이 item_url이 있다면 tempo = true
+                isListed = true; // 이 item_url이 있다면 isListed = true
             }
         }
 
-        if (!tempo) // 이 item_url이 없다면 추가 
+        if (!isListed) // 이 item_url이 없다면 추가 
         {
             myfiles.Add(indexMapData);
         }
