@@ -37,7 +37,7 @@ public class BlockSort : MonoBehaviour
             {
                 // Two blocks in one column that are not exactly one pitch apart vertically count
                 // as overlapping; the one with a whole-number y wins and the other is destroyed.
-                if (!Mathf.Approximately((float)System.Math.Abs(containBlock.transform.position.y - tran.position.y), (float)size))
+                if (!Mathf.Approximately(System.Math.Abs(containBlock.transform.position.y - tran.position.y), size))
                 {
                     if (System.Math.Floor(tran.position.y) == tran.position.y)
                     {

@@ -224,7 +224,6 @@ public class FirebaseManager : MonoBehaviour
             {
                
                Debug.LogWarning("정보가 있다.");
-                DataSnapshot dataSnapshot = DBTask.Result;
 
                 isCheckRead = true;
             }
@@ -253,7 +252,6 @@ public class FirebaseManager : MonoBehaviour
         {
 
             Debug.LogWarning("정보가 있다.");
-            DataSnapshot dataSnapshot = DBTask.Result;
         }
 
     }
@@ -352,16 +350,16 @@ public class FirebaseManager : MonoBehaviour
         {
             if (GameObject.Find("WX" + twx.ToString() + "WZ" + twz.ToString()) == null)
             {
-                var folder = Instantiate(GameObject.FindWithTag("GameObjectFolder"), GameObject.Find("WX" + (twx).ToString()).transform) as GameObject;
+                var folder = Instantiate(GameObject.FindWithTag("GameObjectFolder"), GameObject.Find("WX" + (twx).ToString()).transform);
                 folder.name = "WX" + twx.ToString() + "WZ" + twz.ToString();
             }
         }
         else
         {
   
-            var wxfolder = Instantiate(GameObject.FindWithTag("GameObjectFolder"), otherblocks_parent) as GameObject;
+            var wxfolder = Instantiate(GameObject.FindWithTag("GameObjectFolder"), otherblocks_parent);
             wxfolder.name = "WX" + twx.ToString();
-            var folder = Instantiate(GameObject.FindWithTag("GameObjectFolder"), GameObject.Find("WX" + (twx).ToString()).transform) as GameObject;
+            var folder = Instantiate(GameObject.FindWithTag("GameObjectFolder"), GameObject.Find("WX" + (twx).ToString()).transform);
             folder.name = "WX" + twx.ToString() + "WZ" + twz.ToString();
         }
 
@@ -603,11 +601,8 @@ public class FirebaseManager : MonoBehaviour
         if ((ToggleSwitch.isFirebase && fireUrl == "nourl") || (ToggleSwitch.isSQL && WorldDataManager.instance.datas[1, 1].item_url ==null))
         {
             Debug.Log("데이타가 없어서 저장과정 수행 do process =");
-            
-            int.Parse(TWX.text);
-            int.Parse(TWZ.text);
 
-                StartCoroutine(write(int.Parse(TWX.text), 0, int.Parse(TWZ.text), fileName, User.Email, User.UserId, User.DisplayName, TstrDate,int.Parse(payDrop.value.ToString()), data.category));
+                StartCoroutine(write(int.Parse(TWX.text), 0, int.Parse(TWZ.text), fileName, User.Email, User.UserId, User.DisplayName, TstrDate,payDrop.value, data.category));
                 StartCoroutine(UpdateUsernameAuth(usernameField.text));
                 StartCoroutine(UpdateUsernameDatabase(usernameField.text));
                 StartCoroutine(UpdateXp(xpcount));
@@ -653,7 +648,7 @@ public class FirebaseManager : MonoBehaviour
         string fileName  = fileSaveData.fileName;
         string TstrDate = User.Email + xpcount.ToString("x9") + "-" + fileName + ".xml";
 
-        StartCoroutine(write(int.Parse(TWX.text), 0, int.Parse(TWZ.text), fileName, User.Email, User.UserId, User.DisplayName, TstrDate, int.Parse(payDrop.value.ToString()), fileSaveData.category));
+        StartCoroutine(write(int.Parse(TWX.text), 0, int.Parse(TWZ.text), fileName, User.Email, User.UserId, User.DisplayName, TstrDate, payDrop.value, fileSaveData.category));
         StartCoroutine(writeSeq(int.Parse(TWX.text), 0, int.Parse(TWZ.text), TstrDate, 0));
 
         StartCoroutine(UpdateUsernameAuth(usernameField.text));
@@ -720,7 +715,7 @@ public class FirebaseManager : MonoBehaviour
 
             xpcount++;
             string TstrDate = User.Email + xpcount.ToString("x9") + "-" + inputNameTxt.text + ".xml";
-            StartCoroutine(write(int.Parse(TWX.text), 0, int.Parse(TWZ.text), inputNameTxt.text, User.Email, User.UserId, User.DisplayName, TstrDate,int.Parse(payDrop.value.ToString()), int.Parse(categoryDrop.value.ToString())));
+            StartCoroutine(write(int.Parse(TWX.text), 0, int.Parse(TWZ.text), inputNameTxt.text, User.Email, User.UserId, User.DisplayName, TstrDate,payDrop.value, categoryDrop.value));
             StartCoroutine(writeSeq(int.Parse(TWX.text), 0, int.Parse(TWZ.text), TstrDate, 0));
 
             mySavingData.GetComponent<XmlUploadScript>().docu = Save.SA.xmlDoc;

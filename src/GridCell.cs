@@ -19,7 +19,6 @@ public class GridCell : MonoBehaviour
 
     public void OnOverlap(GameObject overlapObject)
     {
-        // localPosition
         Vector3 overlapPos = overlapObject.GetComponent<Collider>().ClosestPointOnBounds(transform.position);
         // The hit point is converted to mesh-local space because the mesh vertices are stored in
         // that space.

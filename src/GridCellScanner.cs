@@ -49,7 +49,7 @@ public class GridCellScanner : MonoBehaviour
 
     public IEnumerator ScanOverlap()
     {
-        scanPanel.gameObject.SetActive(true);
+        scanPanel.SetActive(true);
         scanText.text = "스캔하는 중...\n0%";
 
         List<GridCell> cells = new();

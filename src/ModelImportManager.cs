@@ -54,8 +54,7 @@ public class ModelImportManager : MonoBehaviour
                 currentModel.transform.localScale = Vector3.one * scaleF;
                 // Editing the text moves the slider to the same scale, without calling the handler
                 // above, which would overwrite a scale beyond the slider's range.
-                var realSliderValue = SliderValue(scaleF);
-                modelScaleSlider.SetValueWithoutNotify(realSliderValue);
+                modelScaleSlider.SetValueWithoutNotify(SliderValue(scaleF));
             }
         });
     }

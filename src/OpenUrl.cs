@@ -44,7 +44,7 @@ public class OpenUrl : MonoBehaviour
         web_view = webViewObject.AddComponent<WebViewObject>();
         web_view.Init(cb: (msg) =>
         {
-            Debug.Log(string.Format("{0}", msg));
+            Debug.Log(msg);
         });
 
         web_view.LoadURL(url);

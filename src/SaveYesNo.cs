@@ -39,7 +39,7 @@ public class SaveYesNo : MonoBehaviour
             GameObject[] madeGuideBlocks = GameObject.FindGameObjectsWithTag("MadeGuide");
             foreach (GameObject go in madeGuideBlocks)
             {
-                Destroy(go.gameObject);
+                Destroy(go);
             }
         }
 
@@ -75,7 +75,7 @@ public class SaveYesNo : MonoBehaviour
             GameObject[] madeGuideBlocks = GameObject.FindGameObjectsWithTag("MadeGuide");
             foreach (GameObject go in madeGuideBlocks)
             {
-                Destroy(go.gameObject);
+                Destroy(go);
             }
         }
 

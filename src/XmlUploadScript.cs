@@ -58,8 +58,7 @@ public void UploadnewXml(Action<MapData> func, MapData _data)
 	{
         bool isListed = false;
         wi = i; wj = j;
-        MapData indexMapData = new MapData();
-        indexMapData = WorldDataManager.instance.datas[i, j]; // 해당 인덱스 지점의 맵데이터를 가져옴
+        MapData indexMapData = WorldDataManager.instance.datas[i, j]; // 해당 인덱스 지점의 맵데이터를 가져옴
 
         StartCoroutine(GetXml(FN, indexMapData)); // 맵데이터에서 아이템 url(FN)을 불러옴. 가져온 xml을 맵데이터에 담게됨
 

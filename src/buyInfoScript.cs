@@ -63,7 +63,6 @@ public class buyInfoScript : MonoBehaviour
         // while the request is running.
         buyUrl = "";
         preUrl = "";
-        BuyPreJson apiData = new BuyPreJson();
         WWWForm form = new WWWForm();
         form.AddField("itemUrl", itemUrl);
         var www = UnityWebRequest.Post("https://linkservice.example/api/geturls", form);
@@ -75,7 +74,7 @@ public class buyInfoScript : MonoBehaviour
         {
             Debug.Log("Success" + www.downloadHandler.text);
 
-            apiData = JsonUtility.FromJson<BuyPreJson>(www.downloadHandler.text);
+            BuyPreJson apiData = JsonUtility.FromJson<BuyPreJson>(www.downloadHandler.text);
 
             // An empty item_url means the service knows no such item; this is treated like a
             // missing entry.
