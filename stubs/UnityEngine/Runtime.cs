@@ -12,8 +12,6 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public static float deltaTime => 1f / 60;
-        public static float fixedDeltaTime => 1f / 60;
         public static float time { get; private set; }
         public static int frameCount { get; private set; }
         internal static void Advance() { frameCount++; time = frameCount / 60f; }
@@ -23,29 +21,28 @@ namespace UnityEngine
     public enum KeyCode { None, Escape, LeftControl }
     public struct Touch { public int fingerId; }
 
-    /// <summary>Input as the Player sets it between frames; the Down and Up states last one frame.</summary>
+    /// <summary>Input as the Player sets it between frames; the mouse's Down and Up states last one frame.</summary>
     public static class Input
     {
-        static readonly HashSet<KeyCode> held = new(), down = new(), up = new();
+        static readonly HashSet<KeyCode> held = new();
         static readonly bool[] mouse = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
         static float scroll;
         public static Vector3 mousePosition { get; set; }
         public static Touch GetTouch(int index) => new() { fingerId = index };
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetMouseButtonDown(int button) => mouseDown[button];
         public static bool GetMouseButtonUp(int button) => mouseUp[button];
         public static float GetAxis(string axis) => axis == "Mouse ScrollWheel" ? scroll : 0;
 
         // Stand-in only: the Player's and the tests' hands.
-        public static void PressKey(KeyCode key) { if (held.Add(key)) down.Add(key); }
-        public static void ReleaseKey(KeyCode key) { if (held.Remove(key)) up.Add(key); }
+        public static void PressKey(KeyCode key) => held.Add(key);
+        public static void ReleaseKey(KeyCode key) => held.Remove(key);
         public static void PressMouse(int button = 0) { if (!mouse[button]) { mouse[button] = true; mouseDown[button] = true; } }
         public static void ReleaseMouse(int button = 0) { if (mouse[button]) { mouse[button] = false; mouseUp[button] = true; } }
         public static void Scroll(float delta) => scroll = delta;
 
-        internal static void EndFrame() { down.Clear(); up.Clear(); Array.Clear(mouseDown); Array.Clear(mouseUp); scroll = 0; }
+        internal static void EndFrame() { Array.Clear(mouseDown); Array.Clear(mouseUp); scroll = 0; }
         internal static void Reset() { held.Clear(); EndFrame(); Array.Clear(mouse); mousePosition = Vector3.zero; }
     }
 
@@ -84,7 +81,6 @@ namespace UnityEngine
                 if (Directory.Exists(Path.Combine(d.FullName, "Resources")) && Directory.Exists(Path.Combine(d.FullName, "src"))) return d.FullName;
             return Directory.GetCurrentDirectory();
         }
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         /// <summary>Stand-in for the system browser: prints the URL.</summary>
         public static void OpenURL(string url) => Console.WriteLine("OpenURL " + url);
     }
