@@ -115,15 +115,7 @@ namespace UnityEngine
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
     }
 
-    public class Behaviour : Component
-    {
-        bool isEnabled = true;
-        public bool enabled
-        {
-            get => isEnabled;
-            set { if (isEnabled == value) return; isEnabled = value; Engine.EnabledChanged(this); }
-        }
-    }
+    public class Behaviour : Component { }
 
     public class MonoBehaviour : Behaviour
     {

@@ -21,11 +21,10 @@ namespace UnityEngine
     public abstract class Collider : Component
     {
         public bool isTrigger;
-        public bool enabled = true;
         public abstract Bounds bounds { get; }
         public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
         internal abstract bool Raycast(Ray ray, out float distance);
-        internal bool Live => !destroyed && enabled && gameObject.activeInHierarchy && !gameObject.isAsset;
+        internal bool Live => !destroyed && gameObject.activeInHierarchy && !gameObject.isAsset;
 
         protected static Bounds BoundsOf(IEnumerable<Vector3> worldPoints)
         {
@@ -117,8 +116,6 @@ namespace UnityEngine
         static HashSet<(Collider, Collider)> touching = new();
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, ~0);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray.origin, ray.direction, out hitInfo, float.MaxValue, ~0);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.MaxValue, int layerMask = ~0)
         {
             var ray = new Ray(origin, direction);

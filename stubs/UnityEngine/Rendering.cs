@@ -27,24 +27,11 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
-        public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material sharedMaterial;
-        bool ownsMaterial;
-        // Reading material makes this renderer's own copy, named "X (Instance)", as Unity does.
-        public Material material
-        {
-            get
-            {
-                if (!ownsMaterial && sharedMaterial != null) { sharedMaterial = new Material(sharedMaterial) { name = sharedMaterial.name + " (Instance)" }; ownsMaterial = true; }
-                return sharedMaterial;
-            }
-            set { sharedMaterial = value; ownsMaterial = true; }
-        }
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
@@ -157,7 +144,7 @@ namespace UnityEngine
         public Color backgroundColor = new(0.19f, 0.3f, 0.47f, 0);
         public RenderTexture targetTexture;
 
-        public static Camera main => GameObject.FindGameObjectsWithTag("MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
+        public static Camera main => GameObject.FindGameObjectsWithTag("MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null);
 
         public Ray ScreenPointToRay(Vector3 pos)
         {

@@ -49,10 +49,9 @@ namespace UnityEngine.EventSystems
     public class EventSystem
     {
         public static EventSystem current { get; } = new();
-        /// <summary>Stand-in only: whether the pointer is over a UI element.</summary>
-        public bool pointerOverUI;
-        public bool IsPointerOverGameObject() => pointerOverUI;
-        public bool IsPointerOverGameObject(int pointerId) => pointerOverUI;
+        // The Player clicks UI by name, never with the pointer, so the pointer is never over it.
+        public bool IsPointerOverGameObject() => false;
+        public bool IsPointerOverGameObject(int pointerId) => false;
     }
 }
 
