@@ -1,4 +1,4 @@
-// Stand-in for the in-app browser view plug-in: it logs the page it would show.
+// Stand-in for the in-app browser view plug-in: it logs the page it would show; there is no view to show or place.
 using System;
 using UnityEngine;
 
@@ -6,8 +6,6 @@ public class WebViewObject : MonoBehaviour
 {
     Action<string> callback;
     public string url;
-    public bool visibility;
-    public int[] margins = new int[4];
 
     public void Init(Action<string> cb = null) => callback = cb;
     public void LoadURL(string url)
@@ -16,6 +14,6 @@ public class WebViewObject : MonoBehaviour
         Debug.Log("WebView shows " + url);
         callback?.Invoke("loaded " + url);
     }
-    public void SetVisibility(bool v) => visibility = v;
-    public void SetMargins(int left, int top, int right, int bottom) => margins = new[] { left, top, right, bottom };
+    public void SetVisibility(bool v) { }
+    public void SetMargins(int left, int top, int right, int bottom) { }
 }

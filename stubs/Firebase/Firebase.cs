@@ -122,7 +122,6 @@ namespace Firebase.Database
     public sealed class DatabaseReference : Query
     {
         internal DatabaseReference(FirebaseDatabase db, string[] path) : base(db, path) { }
-        public string Key => path.LastOrDefault();
 
         public DatabaseReference Child(string pathString) =>
             new(db, path.Concat(pathString.Split('/', StringSplitOptions.RemoveEmptyEntries)).ToArray());

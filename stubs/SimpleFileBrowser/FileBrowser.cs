@@ -28,7 +28,6 @@ namespace SimpleFileBrowser
         public static Filter[] Filters { get; private set; } = new Filter[0];
         public static bool IsOpen { get; private set; }
         public static bool IsSaveDialog { get; private set; }
-        public static string Title { get; private set; }
         static OnSuccess success;
         static OnCancel cancel;
 
@@ -47,7 +46,7 @@ namespace SimpleFileBrowser
         static bool Open(OnSuccess onSuccess, OnCancel onCancel, bool save, string title)
         {
             if (IsOpen) return false;
-            (success, cancel, IsSaveDialog, Title, IsOpen) = (onSuccess, onCancel, save, title, true);
+            (success, cancel, IsSaveDialog, IsOpen) = (onSuccess, onCancel, save, true);
             Debug.Log($"FileBrowser: {(save ? "save" : "load")} dialog \"{title}\" ({string.Join("; ", System.Array.ConvertAll(Filters, f => string.Join(",", f.extensions)))})"
                 + (save && DisplaySaveDatabaseToggle ? " with the database toggle" : ""));
             return true;

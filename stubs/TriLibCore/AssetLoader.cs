@@ -26,15 +26,12 @@ namespace TriLibCore
     public interface IContextualizedError
     {
         Exception GetInnerException();
-        object GetContext();
     }
 
     class ContextualizedError : Exception, IContextualizedError
     {
-        readonly AssetLoaderContext context;
-        public ContextualizedError(Exception inner, AssetLoaderContext context) : base(inner.Message, inner) { this.context = context; }
+        public ContextualizedError(Exception inner) : base(inner.Message, inner) { }
         public Exception GetInnerException() => InnerException;
-        public object GetContext() => context;
     }
 
     public static class AssetLoader
@@ -60,7 +57,7 @@ namespace TriLibCore
                     Post(() =>
                     {
                         try { context.RootGameObject = obj.Build(Path.GetFileNameWithoutExtension(path), context.Options, wrapperGameObject); }
-                        catch (Exception e) { onError?.Invoke(new ContextualizedError(e, context)); return; }
+                        catch (Exception e) { onError?.Invoke(new ContextualizedError(e)); return; }
                         onLoad?.Invoke(context);
                         obj.ApplyMaterials(context.RootGameObject);
                         onMaterialsLoad?.Invoke(context);
@@ -69,7 +66,7 @@ namespace TriLibCore
                 }
                 catch (Exception e)
                 {
-                    Post(() => onError?.Invoke(new ContextualizedError(e, context)));
+                    Post(() => onError?.Invoke(new ContextualizedError(e)));
                 }
             });
             return context;
