@@ -141,8 +141,7 @@ public static class Scene
         load.listContent = New("ListContent", load.listPanel.transform).transform;
         load.folderButtonPrefab = folderButton;
         load.folders = new[] { "LOCAL FOLDER", SampleFolder };
-        foreach (var folder in load.folders)
-            UnityEngine.Object.Instantiate(folderButton, load.listContent).GetComponentInChildren<Text>().text = folder;
+        load.XClick();
         Btn("XClick", load.listPanel.transform, load.XClick);
         var stepMade = gc.GetComponent<StepMadeGuide>();
         stepMade.madeGuidePrefab = madeGuide;
